@@ -30,6 +30,14 @@ namespace EXIF_MIRINOR
 		
 		public string GetFull(string filePath)
 		{
+			return GetItems(filePath);
+		}
+		
+		/// <summary>
+		/// Writes the lines of GetFull; with tag names given, such as "Make", only their items.
+		/// </summary>
+		string GetItems(string filePath, params string[] tags)
+		{
 			// The Bitmap is never disposed, so the file stays open until the object is collected;
 			// a path that is not a readable image throws.
 			image			= new Bitmap(filePath);
@@ -48,6 +56,11 @@ namespace EXIF_MIRINOR
 				// maxId holds the id of the previous item, not the largest id seen so far.
 				maxId = a.Id;
 				
+				if(tags.Length > 0 && !Array.Exists(tags, tag => IdDic.String2Dec(tag) == a.Id.ToString()))
+				{
+					continue;
+				}
+				
 				// To write ipdentification of this information.
 				outStr += "*. " + IdDic.Dec2String(a.Id.ToString());
 				outStr += " : ";
@@ -63,9 +76,7 @@ namespace EXIF_MIRINOR
 						}
 						else
 						{
-							// Calling ToString on an array writes its type name, not its bytes, so
-							// multi-byte values show as "System.Byte[]".
-							outStr += a.Value.ToString();
+							outStr += String.Join(", ", a.Value);
 						}
 						break;
 					case 2:
@@ -87,10 +98,9 @@ namespace EXIF_MIRINOR
 						}
 						else
 						{
-							// Concatenating an array appends its type name, such as
-							// "System.UInt16[]", not the values; the same holds in the other
+							// Several values are written separated by ", ", as in the other
 							// multi-value branches.
-							outStr += shortResult;
+							outStr += String.Join(", ", shortResult);
 						}
 						break;
 					case 4:
@@ -105,7 +115,7 @@ namespace EXIF_MIRINOR
 						}
 						else
 						{
-							outStr += intResult;
+							outStr += String.Join(", ", intResult);
 						}
 						break;
 					case 5:
@@ -125,7 +135,7 @@ namespace EXIF_MIRINOR
 						}
 						else
 						{
-							outStr += ratResult;
+							outStr += String.Join<Fraction>(", ", ratResult);
 						}
 						break;
 					case 9:
@@ -140,7 +150,7 @@ namespace EXIF_MIRINOR
 						}
 						else
 						{
-							outStr += sIntResult;
+							outStr += String.Join(", ", sIntResult);
 						}
 						break;
 					case 10:
@@ -160,7 +170,7 @@ namespace EXIF_MIRINOR
 						}
 						else
 						{
-							outStr += s_ratResult;
+							outStr += String.Join<Fraction>(", ", s_ratResult);
 						}
 						break;
 				}
@@ -174,34 +184,22 @@ namespace EXIF_MIRINOR
 		}
 		
 		/// <summary>
-		/// Like GetExposure and GetDate, this loads the file and its properties but always returns
-		/// an empty string.
+		/// Like GetExposure and GetDate, this returns GetFull's lines for its own tags alone, in
+		/// GetFull's order: the camera's make and model.
 		/// </summary>
 		public string GetCamera(string filePath)
 		{
-			image			= new Bitmap(filePath);
-			propertyItems	= image.PropertyItems;
-			outStr			= "";
-			
-			return outStr;
+			return GetItems(filePath, "Make", "Model");
 		}
 		
 		public string GetExposure(string filePath)
 		{
-			image			= new Bitmap(filePath);
-			propertyItems	= image.PropertyItems;
-			outStr			= "";
-			
-			return outStr;
+			return GetItems(filePath, "ExposureTime", "FNumber", "PhotographicSensitivity", "ExposureBiasValue");
 		}
 		
 		public string GetDate(string filePath)
 		{
-			image			= new Bitmap(filePath);
-			propertyItems	= image.PropertyItems;
-			outStr			= "";
-			
-			return outStr;
+			return GetItems(filePath, "DateTimeOriginal");
 		}
 	}
 	
@@ -209,8 +207,7 @@ namespace EXIF_MIRINOR
 	public class Fraction
 	{
 		/// <summary>
-		/// The fields are long, so the int and uint constructors both store without loss as long as
-		/// the uint fits in int.
+		/// The fields are long, so the int and uint constructors both store without loss.
 		/// </summary>
 		long son;
 		long mother;
@@ -222,11 +219,8 @@ namespace EXIF_MIRINOR
 		}
 		public Fraction(uint up, uint down)
 		{
-			// Convert.ToInt32 throws OverflowException for a value above int.MaxValue, so an
-			// unsigned numerator or denominator of 2147483648 or more fails here instead of being
-			// stored in the long field.
-			son    = Convert.ToInt32(up);
-			mother = Convert.ToInt32(down);
+			son    = up;
+			mother = down;
 		}
 		public Fraction(int one)
 		{
@@ -359,10 +353,9 @@ namespace EXIF_MIRINOR
 		};
 			
 
-		static string result;
-		
 		public static string Dec2String(string dec)
 		{
+			string result = null;
 			for(int i = 0; i < typeDictionary.GetLength(0); i++)
 			{
 				// Ids are matched as decimal text, so the caller must pass a.Id.ToString(): 0x010F
@@ -373,12 +366,12 @@ namespace EXIF_MIRINOR
 				}
 			}
 			
-			// result is a static field shared by every lookup, so an id missing from the table
-			// returns the name found by the previous call, or null if there was none yet.
+			// An id missing from the table returns null.
 			return result;
 		}
 		public static string Hex2String(string hex)
 		{
+			string result = null;
 			for(int i = 0; i < typeDictionary.GetLength(0); i++)
 			{
 				// Hex keys are uppercase with no leading zeros or prefix, so "10F" matches but
@@ -393,6 +386,7 @@ namespace EXIF_MIRINOR
 		}
 		public static string String2Dec(string str)
 		{
+			string result = null;
 			// When names repeat, the later row wins, since the loop keeps overwriting result and
 			// never breaks.
 			for(int i = 0; i < typeDictionary.GetLength(0); i++)
@@ -406,6 +400,7 @@ namespace EXIF_MIRINOR
 		}
 		public static string String2Hex(string str)
 		{
+			string result = null;
 			for(int i = 0; i < typeDictionary.GetLength(0); i++)
 			{
 				if(str == typeDictionary[i, 1])
