@@ -44,6 +44,7 @@ namespace EXIF_MIRINOR
 			propertyItems	= image.PropertyItems;
 			outStr			= "";
 			maxId			= 0;
+			string[] ids	= Array.ConvertAll(tags, IdDic.String2Dec);
 			
 			foreach(PropertyItem a in propertyItems)
 			{
@@ -56,7 +57,7 @@ namespace EXIF_MIRINOR
 				// maxId holds the id of the previous item, not the largest id seen so far.
 				maxId = a.Id;
 				
-				if(tags.Length > 0 && !Array.Exists(tags, tag => IdDic.String2Dec(tag) == a.Id.ToString()))
+				if(ids.Length > 0 && Array.IndexOf(ids, a.Id.ToString()) < 0)
 				{
 					continue;
 				}
