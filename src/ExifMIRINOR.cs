@@ -38,10 +38,11 @@ namespace EXIF_MIRINOR
 		/// </summary>
 		string GetItems(string filePath, params string[] tags)
 		{
-			// The Bitmap is never disposed, so the file stays open until the object is collected;
+			// The Bitmap is disposed once its items are copied out, so the file is not kept open;
 			// a path that is not a readable image throws.
 			image			= new Bitmap(filePath);
 			propertyItems	= image.PropertyItems;
+			image.Dispose();
 			outStr			= "";
 			maxId			= 0;
 			string[] ids	= Array.ConvertAll(tags, IdDic.String2Dec);
@@ -49,7 +50,9 @@ namespace EXIF_MIRINOR
 			foreach(PropertyItem a in propertyItems)
 			{
 				// To set the constraint of infinite loop.
-				if(maxId > 10000 && Math.Abs(maxId - a.Id) > 20000)
+				// Tag ids are 16-bit, so a drop from the Exif ids to the GPS or thumbnail ids that
+				// follow them does not stop the loop.
+				if(maxId > 10000 && Math.Abs(maxId - a.Id) > 0xFFFF)
 				{
 					break;
 				}

@@ -6,8 +6,8 @@ namespace EXIF_MIRINOR.Tests
 {
 	/// <summary>
 	/// exif.jpg: ImageMagick's `convert -size 8x8 xc:gray`, tagged with exiftool (camera, exposure, date,
-	/// LensInfo, SubjectArea, OffsetTimeOriginal, XResolution=3000000000), then rewritten little-endian with
-	/// `exiftool -all= -tagsfromfile @ -all:all -ExifByteOrder=II`; noexif.jpg: `convert -size 8x8 xc:gray -strip`.
+	/// LensInfo, SubjectArea, OffsetTimeOriginal, XResolution=3000000000, GPSLatitude=35.5), then rewritten
+	/// little-endian with `exiftool -all= -tagsfromfile @ -all:all -ExifByteOrder=II`; noexif.jpg: `convert -size 8x8 xc:gray -strip`.
 	/// </summary>
 	public class ExifMIRINORTests
 	{
@@ -21,6 +21,7 @@ namespace EXIF_MIRINOR.Tests
 			Assert.Contains("*. Exposure time : 1/250", lines);
 			Assert.Contains("*. Photographic Sensitivity : 400", lines);
 			Assert.Contains("*. Exposure bias : -1/3", lines);
+			Assert.Contains("*.  : 35, 30, 0", lines);
 		}
 		
 		[Fact]
