@@ -22,7 +22,7 @@ namespace EXIF_MIRINOR
 		Image			image;
 		PropertyItem[]	propertyItems;
 		string			outStr;
-		int				maxId;
+		int				previousId;
 		
 		public ExifMIRINOR()
 		{
@@ -44,7 +44,7 @@ namespace EXIF_MIRINOR
 			propertyItems	= image.PropertyItems;
 			image.Dispose();
 			outStr			= "";
-			maxId			= 0;
+			previousId		= 0;
 			string[] ids	= Array.ConvertAll(tags, IdDic.String2Dec);
 			
 			foreach(PropertyItem a in propertyItems)
@@ -52,13 +52,12 @@ namespace EXIF_MIRINOR
 				// To set the constraint of infinite loop.
 				// Tag ids are 16-bit, so a drop from the Exif ids to the GPS or thumbnail ids that
 				// follow them does not stop the loop.
-				if(maxId > 10000 && Math.Abs(maxId - a.Id) > 0xFFFF)
+				if(previousId > 10000 && Math.Abs(previousId - a.Id) > ushort.MaxValue)
 				{
 					break;
 				}
 				
-				// maxId holds the id of the previous item, not the largest id seen so far.
-				maxId = a.Id;
+				previousId = a.Id;
 				
 				if(ids.Length > 0 && Array.IndexOf(ids, a.Id.ToString()) < 0)
 				{
