@@ -212,36 +212,36 @@ namespace EXIF_MIRINOR
 		/// <summary>
 		/// The fields are long, so the int and uint constructors both store without loss.
 		/// </summary>
-		long son;
-		long mother;
+		long numerator;
+		long denominator;
 		
 		public Fraction(int up, int down)
 		{
-			son    = up;
-			mother = down;
+			numerator   = up;
+			denominator = down;
 		}
 		public Fraction(uint up, uint down)
 		{
-			son    = up;
-			mother = down;
+			numerator   = up;
+			denominator = down;
 		}
 		public Fraction(int one)
 		{
-			son    = one;
-			mother = 1;
+			numerator   = one;
+			denominator = 1;
 		}
 		
 		public override string ToString()
 		{
 			// A denominator of 1 prints only the numerator; a denominator of 0 prints as "n/0"
 			// with no division done.
-			if(mother == 1)
+			if(denominator == 1)
 			{
-				return String.Format("{0}", son);
+				return String.Format("{0}", numerator);
 			}
 			else
 			{
-				return String.Format("{0}/{1}", son, mother);
+				return String.Format("{0}/{1}", numerator, denominator);
 			}
 		}
 	}
