@@ -84,8 +84,7 @@ namespace EXIF_MIRINOR
 						break;
 					case 2:
 						// ASCII
-						System.Text.ASCIIEncoding ascii = new System.Text.ASCIIEncoding();
-						outStr += ascii.GetString(a.Value);
+						outStr += System.Text.Encoding.ASCII.GetString(a.Value);
 						break;
 					case 3:
 						// Len is the byte count, so 2 bytes make one short; an odd trailing byte
